@@ -305,13 +305,13 @@ namespace Fenmezo.BarCodeScanner
         private static extern uint BcsGetBarCodes(IntPtr hBcs, int nDelPacketId, int nMaxBarCodes, BarCodeCallback pfnBarCodeCallback, IntPtr pvParam, out int pDelPacketId, out int pRemainingBarCodes, uint dwFlags);
 
         [DllImport("Bcs.dll", PreserveSig = false)]
-        private static extern uint BcsCommand(IntPtr hBcs, string pszCommand, int lcid, ref Object pVarArg, out Object pVarResult, uint dwFlags);
+        private static extern uint BcsCommand(IntPtr hBcs, string pszCommand, int lcid, [MarshalAs(UnmanagedType.Struct)] ref Object pVarArg, [MarshalAs(UnmanagedType.Struct)] out Object pVarResult, uint dwFlags);
 
         [DllImport("Bcs.dll", PreserveSig = false)]
-        private static extern uint BcsSetProp(IntPtr hBcs, string pszPropName, int lcid, ref object pVarValue, uint dwFlags);
+        private static extern uint BcsSetProp(IntPtr hBcs, string pszPropName, int lcid, [MarshalAs(UnmanagedType.Struct)] ref object pVarValue, uint dwFlags);
 
         [DllImport("Bcs.dll", PreserveSig = false)]
-        private static extern uint BcsGetProp(IntPtr hBcs, string pszPropName, int lcid, out object pVarResult, uint dwFlags);
+        private static extern uint BcsGetProp(IntPtr hBcs, string pszPropName, int lcid, [MarshalAs(UnmanagedType.Struct)] out object pVarResult, uint dwFlags);
 
         [DllImport("Bcs.dll", PreserveSig = false)]
         private static extern uint BcsSignal(IntPtr hBcs, int nParamSets, int nFrequency, int nDuration, bool bLed0, bool bLed1);
