@@ -534,6 +534,19 @@ namespace RalreVio
 		private bool ReadBarCodeData()
 		{
 			bool readBarCodes = false;
+			int downloaded;
+			try
+			{
+				// As in DataEventReceived in auto mode: the stored bar codes are deleted as they
+				// are read.
+				m_bcsApi.GetBarCodes(-1, -1, new Scanner.BarCodeCallback(MyBarCodeCallback), out downloaded, 1u);
+				readBarCodes = true;
+			}
+			catch (Exception ex)
+			{
+				lblMessage.Text = "GetBarCodes failed";
+				MessageBox.Show(ex.Message, MSG_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+			}
 			return readBarCodes;		
 		} // ReadBarCodeData()
 
