@@ -684,7 +684,7 @@ namespace RalreVio
 
         /// <summary>
         /// Returns the bar code, then optional ",date" and ",time" fields in that order. For
-        /// example "12345,03/07/24,02:05:09". With a null or empty time stamp only the bar code is
+        /// example "12345,03/07/24,14:05:09". With a null or empty time stamp only the bar code is
         /// returned.
         /// </summary>
         private StringBuilder FormatOutputLine(String aBarcode, String timeString)
@@ -725,17 +725,17 @@ namespace RalreVio
 						break;
 				}
 
-				// Again the cases mirror the cboTime items. "hh" is the 12-hour clock with no
-				// AM/PM marker, so 14:05:09 is written as ",02:05:09".
+				// Again the cases mirror the cboTime items. The hours are written on the 24-hour
+				// clock, so 14:05:09 is written as ",14:05:09".
 				switch (cboTime.Text)
 				{
 					case "hh:mm":
 						sb.Append(",");
-						sb.Append(String.Format("{0:hh:mm}", time));
+						sb.Append(String.Format("{0:HH:mm}", time));
 						break;
 					case "hh:mm:ss":
 						sb.Append(",");
-						sb.Append(String.Format("{0:hh:mm:ss}", time));
+						sb.Append(String.Format("{0:HH:mm:ss}", time));
 						break;
 				}
 			}
