@@ -2,8 +2,6 @@ using System.Windows.Forms;
 using AxBcsCtlLib;
 using Xunit;
 
-// Windows Forms wants one test at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
