@@ -359,18 +359,26 @@ static void *watch(void *arg)
 	}
 }
 
-static uint32_t open_device(Device *d, void **phBcs, uint32_t *pdwBaudRate, EventCallback events, void *pvParam)
+/* Opens the scanner in range that a connection or a port names; the handle stays 0 if none does. */
+static uint32_t open_device(const ConnectionInfo *ci, const char *port, void **phBcs, uint32_t *pdwBaudRate,
+	EventCallback events, void *pvParam)
 {
 	const char *baudRate;
 	uint16_t vt;
 	pthread_t thread;
+	Device *d;
 	File f;
 	int slot;
 
+	*phBcs = NULL;
+	*pdwBaudRate = 0;
+	pthread_mutex_lock(&lock);
 	for (slot = 0; slot < 16 && connections[slot].open; slot++)
 		;
-	if (!d || slot == 16 || load(d->path, &f))
+	if (!(d = find(ci, port)) || slot == 16 || load(d->path, &f)) {
+		pthread_mutex_unlock(&lock);
 		return E_FAIL;
+	}
 	free(connections[slot].handed);
 	connections[slot] = (Connection) { 1, connections[slot].generation + 1, d, events, pvParam,
 		f.ncodes, BC_NO_PACKET_ID, 0, 1, NULL };
@@ -382,6 +390,7 @@ static uint32_t open_device(Device *d, void **phBcs, uint32_t *pdwBaudRate, Even
 	if (events && !pthread_create(&thread, NULL, watch,
 			(void *)(((intptr_t)slot << 16) | (connections[slot].generation & 0xffff))))
 		pthread_detach(thread);
+	pthread_mutex_unlock(&lock);
 	return S_OK;
 }
 
@@ -452,27 +461,13 @@ uint32_t BcsRemoveConnection(ConnectionInfo *pConnectionInfo, uint32_t dwFlags)
 uint32_t BcsOpenConnection(void **hBcs, ConnectionInfo *pConnectionInfo, uint32_t dwBaudRate, uint32_t *pdwBaudRate,
 	EventCallback pfnEventCallback, void *pvParam, uint32_t dwFlags)
 {
-	uint32_t status;
-
-	*hBcs = NULL;
-	*pdwBaudRate = 0;
-	pthread_mutex_lock(&lock);
-	status = open_device(find(pConnectionInfo, NULL), hBcs, pdwBaudRate, pfnEventCallback, pvParam);
-	pthread_mutex_unlock(&lock);
-	return status;
+	return open_device(pConnectionInfo, NULL, hBcs, pdwBaudRate, pfnEventCallback, pvParam);
 }
 
 uint32_t BcsOpenPort(void **phBcs, const char *pszPort, uint32_t ulClassofDevice, uint32_t dwBaudRate,
 	uint32_t *pdwBaudRate, EventCallback pfnEventCallback, void *pvParam, uint32_t dwFlags)
 {
-	uint32_t status;
-
-	*phBcs = NULL;
-	*pdwBaudRate = 0;
-	pthread_mutex_lock(&lock);
-	status = open_device(find(NULL, pszPort ? pszPort : ""), phBcs, pdwBaudRate, pfnEventCallback, pvParam);
-	pthread_mutex_unlock(&lock);
-	return status;
+	return open_device(NULL, pszPort ? pszPort : "", phBcs, pdwBaudRate, pfnEventCallback, pvParam);
 }
 
 uint32_t BcsIsConnected(void *hBcs, uint32_t dwFlags)
