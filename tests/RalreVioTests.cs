@@ -284,8 +284,9 @@ namespace Tests
 			{
 				string file = Path.Combine(w.Folder, "..", Path.GetFileName(w.Folder) + ".txt");
 				w.Activate("Counter Scanner");
-				w.Click("btnDownload");
 				w.Get<TextBox>("editFilename").Text = file;
+				w.Click("btnDownload");
+				Assert.True(w.Get<Button>("btnSave").Enabled);
 				w.Click("btnSave");
 				Assert.Empty(w.Output);
 				w.Click("btnDownload");

@@ -867,7 +867,8 @@ namespace RalreVio
 
         /// <summary>
         /// Called by the SDK once per bar code during GetBarCodes. It appends one formatted line to
-        /// lstOutput and returns 0; the other arguments are ignored.
+        /// lstOutput, enables btnSave if a file name is set, and returns 0; the other arguments
+        /// are ignored.
         /// </summary>
         private uint MyBarCodeCallback(
             IntPtr hwnd,
@@ -879,6 +880,7 @@ namespace RalreVio
             int downloadInfo)
         {
 			lstOutput.Items.Add(FormatOutputLine(barCode, timeStamp).ToString());
+			btnSave.Enabled = (editFilename.Text.Length > 0);
             return 0;
         }
 
