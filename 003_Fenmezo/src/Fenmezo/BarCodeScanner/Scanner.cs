@@ -207,28 +207,29 @@ namespace Fenmezo.BarCodeScanner
 
         /// <summary>
         /// With PreserveSig = false, a failing HRESULT is thrown as an exception instead of being
-        /// returned.
+        /// returned; these functions return nothing else, so their imports return void.
+        /// BcsIsConnected keeps its HRESULT, which answers the question.
         /// </summary>
         [DllImport("Bcs.dll", PreserveSig = false)]
-        public static extern uint BcsEnumConnections(int guid, IntPtr hwndParent, ConnectionCallback pfnConnectionCallback, IntPtr pvParam, uint dwFlags);
+        public static extern void BcsEnumConnections(int guid, IntPtr hwndParent, ConnectionCallback pfnConnectionCallback, IntPtr pvParam, uint dwFlags);
 
         [DllImport("Bcs.dll", PreserveSig = false)]
-        private static extern uint BcsDisplayConnectionProperties(IntPtr hwndParent, ref ConnectionInfo pConnectionInfo, uint dwFlags);
+        private static extern void BcsDisplayConnectionProperties(IntPtr hwndParent, ref ConnectionInfo pConnectionInfo, uint dwFlags);
 
         [DllImport("Bcs.dll", PreserveSig = false)]
-        private static extern uint BcsRemoveConnection(ref ConnectionInfo pConnectionInfo, uint dwFlags);
+        private static extern void BcsRemoveConnection(ref ConnectionInfo pConnectionInfo, uint dwFlags);
 
         [DllImport("Bcs.dll", PreserveSig = false)]
-        private static extern uint BcsOpenConnection(out IntPtr hBcs, ref ConnectionInfo pConnectionInfo, uint dwBaudRate, out uint pdwBaudRate, EventCallback pfnEventCallback, IntPtr pvParam, uint dwFlags);
+        private static extern void BcsOpenConnection(out IntPtr hBcs, ref ConnectionInfo pConnectionInfo, uint dwBaudRate, out uint pdwBaudRate, EventCallback pfnEventCallback, IntPtr pvParam, uint dwFlags);
 
         [DllImport("Bcs.dll", PreserveSig = false)]
-        private static extern uint BcsOpenPort(out IntPtr phBcs, string pszPort, uint ulClassofDevice, uint dwBaudRate, out uint pdwBaudRate, EventCallback pfnEventCallback, IntPtr pvParam, uint dwFlags);
+        private static extern void BcsOpenPort(out IntPtr phBcs, string pszPort, uint ulClassofDevice, uint dwBaudRate, out uint pdwBaudRate, EventCallback pfnEventCallback, IntPtr pvParam, uint dwFlags);
 
-        [DllImport("Bcs.dll", PreserveSig = false)]
+        [DllImport("Bcs.dll")]
         private static extern uint BcsIsConnected(IntPtr hBcs, uint dwFlags);
 
         [DllImport("Bcs.dll", PreserveSig = false)]
-        private static extern uint BcsCloseConnection(IntPtr a_hBcs);
+        private static extern void BcsCloseConnection(IntPtr a_hBcs);
 
         #endregion
 
@@ -238,17 +239,17 @@ namespace Fenmezo.BarCodeScanner
         {
             // The GUID is fixed at 0 and no context pointer is passed, so the callback gets
             // IntPtr.Zero as pvParam.
-            m_result = BcsEnumConnections(0, hwndParent, connectionCallback, IntPtr.Zero, flags);
+            BcsEnumConnections(0, hwndParent, connectionCallback, IntPtr.Zero, flags);
         }
 
         public void DisplayConnectionProperties(IntPtr hwndParent, ConnectionInfo connectionInfo)
         {
-            m_result = BcsDisplayConnectionProperties(hwndParent, ref connectionInfo, 0);
+            BcsDisplayConnectionProperties(hwndParent, ref connectionInfo, 0);
         }
 
         public void RemoveConnection(ConnectionInfo connectionInfo)
         {
-            m_result = BcsRemoveConnection(ref connectionInfo, 0);
+            BcsRemoveConnection(ref connectionInfo, 0);
         }
 
         /// <summary>
@@ -261,7 +262,7 @@ namespace Fenmezo.BarCodeScanner
 
             // The event callback is only passed through, not stored here; the caller has to keep
             // it referenced while the connection is open.
-            m_result = BcsOpenConnection(out m_hBcs, ref connectionInfo, baudRate, out foundBaudRate, eventCallback, IntPtr.Zero, flags);
+            BcsOpenConnection(out m_hBcs, ref connectionInfo, baudRate, out foundBaudRate, eventCallback, IntPtr.Zero, flags);
             return foundBaudRate;
         }
 
@@ -273,7 +274,7 @@ namespace Fenmezo.BarCodeScanner
         {
             uint foundBaudRate;
 
-            m_result = BcsOpenPort(out m_hBcs, port, classofDevice, baudRate, out foundBaudRate, eventCallback, IntPtr.Zero, flags);
+            BcsOpenPort(out m_hBcs, port, classofDevice, baudRate, out foundBaudRate, eventCallback, IntPtr.Zero, flags);
             return foundBaudRate;
         }
 
@@ -289,7 +290,7 @@ namespace Fenmezo.BarCodeScanner
 
         public void CloseConnection()
         {
-            m_result = BcsCloseConnection(m_hBcs);
+            BcsCloseConnection(m_hBcs);
             // Clearing the handle makes IsConnected return false from now on.
             m_hBcs = IntPtr.Zero;
         }
@@ -299,22 +300,22 @@ namespace Fenmezo.BarCodeScanner
         #region Methods that interface with the scanner dll (unmanaged)
 
         [DllImport("Bcs.dll", PreserveSig = false)]
-        private static extern uint BcsGetBarCodeCount(IntPtr a_hBcs, out int nCount);
+        private static extern void BcsGetBarCodeCount(IntPtr a_hBcs, out int nCount);
 
         [DllImport("Bcs.dll", PreserveSig = false)]
-        private static extern uint BcsGetBarCodes(IntPtr hBcs, int nDelPacketId, int nMaxBarCodes, BarCodeCallback pfnBarCodeCallback, IntPtr pvParam, out int pDelPacketId, out int pRemainingBarCodes, uint dwFlags);
+        private static extern void BcsGetBarCodes(IntPtr hBcs, int nDelPacketId, int nMaxBarCodes, BarCodeCallback pfnBarCodeCallback, IntPtr pvParam, out int pDelPacketId, out int pRemainingBarCodes, uint dwFlags);
 
         [DllImport("Bcs.dll", PreserveSig = false)]
-        private static extern uint BcsCommand(IntPtr hBcs, string pszCommand, int lcid, [MarshalAs(UnmanagedType.Struct)] ref Object pVarArg, [MarshalAs(UnmanagedType.Struct)] out Object pVarResult, uint dwFlags);
+        private static extern void BcsCommand(IntPtr hBcs, string pszCommand, int lcid, [MarshalAs(UnmanagedType.Struct)] ref Object pVarArg, [MarshalAs(UnmanagedType.Struct)] out Object pVarResult, uint dwFlags);
 
         [DllImport("Bcs.dll", PreserveSig = false)]
-        private static extern uint BcsSetProp(IntPtr hBcs, string pszPropName, int lcid, [MarshalAs(UnmanagedType.Struct)] ref object pVarValue, uint dwFlags);
+        private static extern void BcsSetProp(IntPtr hBcs, string pszPropName, int lcid, [MarshalAs(UnmanagedType.Struct)] ref object pVarValue, uint dwFlags);
 
         [DllImport("Bcs.dll", PreserveSig = false)]
-        private static extern uint BcsGetProp(IntPtr hBcs, string pszPropName, int lcid, [MarshalAs(UnmanagedType.Struct)] out object pVarResult, uint dwFlags);
+        private static extern void BcsGetProp(IntPtr hBcs, string pszPropName, int lcid, [MarshalAs(UnmanagedType.Struct)] out object pVarResult, uint dwFlags);
 
         [DllImport("Bcs.dll", PreserveSig = false)]
-        private static extern uint BcsSignal(IntPtr hBcs, int nParamSets, int nFrequency, int nDuration, bool bLed0, bool bLed1);
+        private static extern void BcsSignal(IntPtr hBcs, int nParamSets, int nFrequency, int nDuration, bool bLed0, bool bLed1);
 
         #endregion
 
@@ -323,7 +324,7 @@ namespace Fenmezo.BarCodeScanner
         public int GetBarCodeCount()
         {
             int count;
-            m_result = BcsGetBarCodeCount(m_hBcs, out count);
+            BcsGetBarCodeCount(m_hBcs, out count);
             return count;
         }
 
@@ -334,7 +335,7 @@ namespace Fenmezo.BarCodeScanner
         public int GetBarCodes(int deletePacketId, int maxBarCodes, BarCodeCallback barCodeCallback, out int remainingBarCodes, uint flags)
         {
             int packetDeleted;
-            m_result = BcsGetBarCodes(m_hBcs, deletePacketId, maxBarCodes, barCodeCallback, IntPtr.Zero, out packetDeleted, out remainingBarCodes, flags);
+            BcsGetBarCodes(m_hBcs, deletePacketId, maxBarCodes, barCodeCallback, IntPtr.Zero, out packetDeleted, out remainingBarCodes, flags);
             return packetDeleted;
         }
 
@@ -343,19 +344,19 @@ namespace Fenmezo.BarCodeScanner
             Object result;
             // The locale comes from m_lcid, captured when the object is built, not the thread's
             // culture at call time.
-            m_result = BcsCommand(m_hBcs, command, m_lcid, ref argument, out result, flags);
+            BcsCommand(m_hBcs, command, m_lcid, ref argument, out result, flags);
             return result;
         }
 
         public void SetProp(string name, Object value)
         {
-            m_result = BcsSetProp(m_hBcs, name, m_lcid, ref value, 0);
+            BcsSetProp(m_hBcs, name, m_lcid, ref value, 0);
         }
 
         public Object GetProp(string name)
         {
             object value;
-            m_result = BcsGetProp(m_hBcs, name, m_lcid, out value, 0);
+            BcsGetProp(m_hBcs, name, m_lcid, out value, 0);
             return value;
         }
 
@@ -363,7 +364,7 @@ namespace Fenmezo.BarCodeScanner
         {
             // Always sends exactly one parameter set: a single tone of the given frequency and
             // duration, plus the two LED states.
-            m_result = BcsSignal(m_hBcs, 1, frequency, duration, led0, led1);
+            BcsSignal(m_hBcs, 1, frequency, duration, led0, led1);
         }
 
         #endregion
@@ -372,7 +373,6 @@ namespace Fenmezo.BarCodeScanner
 
         private IntPtr m_hBcs;
         private int m_lcid;
-        private uint m_result;
 
         #endregion
 
