@@ -539,7 +539,7 @@ namespace RalreVio
 			{
 				// As in DataEventReceived in auto mode: the stored bar codes are deleted as they
 				// are read.
-				m_bcsApi.GetBarCodes(-1, -1, new Scanner.BarCodeCallback(MyBarCodeCallback), out downloaded, 1u);
+				m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, new Scanner.BarCodeCallback(MyBarCodeCallback), out downloaded, Scanner.BC_AUTO_DELETE);
 				readBarCodes = true;
 			}
 			catch (Exception ex)
@@ -578,13 +578,13 @@ namespace RalreVio
             {
                 if (radManual.Checked)
                 {
-                    // -1, -1 and the last argument are passed through to the SDK as they stand;
-                    // the only difference between the two branches is 0 for manual and 1 for auto.
-                    m_bcsApi.GetBarCodes(-1, -1, barCodeCallback, out downloaded, (uint)0);
+                    // The only difference between the two branches is that auto mode deletes the
+                    // bar codes as they are read.
+                    m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, barCodeCallback, out downloaded, 0);
                 }
                 else if (radAuto.Checked)
                 {
-                    m_bcsApi.GetBarCodes(-1, -1, barCodeCallback, out downloaded, 1u);
+                    m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, barCodeCallback, out downloaded, Scanner.BC_AUTO_DELETE);
                 }
                 lblMessage.Text = "GetBarCodes succeeded";
             }
@@ -606,10 +606,10 @@ namespace RalreVio
             Scanner.ConnectionInfo ci = (Scanner.ConnectionInfo) lstConnection.SelectedItem;
             if (connectPrompt)
             {
-				// A class of device of uint.MaxValue is treated as a non-Bluetooth link: the user
-				// is asked to connect the scanner and cannot cancel. Any other value gets the
-				// discoverable prompt, and Cancel aborts.
-				if (ci.classofDevice == uint.MaxValue) {
+				// A serial port is not a Bluetooth link: the user is asked to connect the scanner
+				// and cannot cancel. Any other class of device gets the discoverable prompt, and
+				// Cancel aborts.
+				if (ci.classofDevice == Scanner.COD_SERIAL_PORT) {
 					MessageBox.Show("Connect scanner", MSG_TITLE,
 						MessageBoxButtons.OK,
 						MessageBoxIcon.Exclamation);
@@ -651,9 +651,8 @@ namespace RalreVio
 
             lstConnection.Enabled = !connValid;
             btnFind.Enabled = !connValid;
-            // Remove is offered only for entries whose class of device is 1280, and only while
-            // disconnected.
-            btnRemove.Enabled = (!connValid) && (connSelected) && (((Scanner.ConnectionInfo)lstConnection.SelectedItem).classofDevice == 1280u);
+            // Remove is offered only for Bluetooth scanners, and only while disconnected.
+            btnRemove.Enabled = (!connValid) && (connSelected) && (((Scanner.ConnectionInfo)lstConnection.SelectedItem).classofDevice == Scanner.COD_BLUETOOTH_DOOR);
             btnActivate.Enabled = connSelected;
 			radAuto.Enabled = true;
 			radManual.Enabled = true;
@@ -747,11 +746,10 @@ namespace RalreVio
         private void RefreshConnectionList(frmMain.DISPLAY_STATE displayState, bool discoverDevicesDialog)
 		{
 			try {
-				// 51 and the 8 below are enumeration flags passed to the SDK as they stand. The 8
-				// is added only when btnFind asks for the device discovery dialog.
-				uint flag = 51u;
+				// ENUM_SELECT is added only when btnFind asks for the device discovery dialog.
+				uint flag = Scanner.ENUM_SERIAL | Scanner.ENUM_BLUETOOTH | Scanner.ENUM_APPEND_BDA | Scanner.ENUM_FRIENDLYNAME;
 				if (discoverDevicesDialog)
-					flag |= 8u;
+					flag |= Scanner.ENUM_SELECT;
 
 				// The list is cleared before enumerating because MyConnectionCallback appends one
 				// entry per connection the SDK reports.
@@ -892,11 +890,11 @@ namespace RalreVio
             {
                 if (radManual.Checked) 
 				{
-                    m_bcsApi.GetBarCodes(-1, -1, callback, out read, (uint)0);
+                    m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, callback, out read, 0);
                 }
                 else if (radAuto.Checked)
                 {
-					m_bcsApi.GetBarCodes(-1, -1, callback, out read, 1u);
+					m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, callback, out read, Scanner.BC_AUTO_DELETE);
                 }
                 lblMessage.Text = "GetBarCodes succeeded";
             }
