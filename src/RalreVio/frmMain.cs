@@ -534,12 +534,12 @@ namespace RalreVio
 		private bool ReadBarCodeData()
 		{
 			bool readBarCodes = false;
-			int downloaded;
+			int remainingBarCodes;
 			try
 			{
 				// As in DataEventReceived in auto mode: the stored bar codes are deleted as they
 				// are read.
-				m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, new Scanner.BarCodeCallback(MyBarCodeCallback), out downloaded, Scanner.BC_AUTO_DELETE);
+				m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, new Scanner.BarCodeCallback(MyBarCodeCallback), out remainingBarCodes, Scanner.BC_AUTO_DELETE);
 				readBarCodes = true;
 			}
 			catch (Exception ex)
@@ -570,7 +570,7 @@ namespace RalreVio
         {
             lblMessage.Text = "Getting Bar Codes";
             lblMessage.Refresh();
-            int downloaded;
+            int remainingBarCodes;
             // The delegate must stay alive while GetBarCodes runs, because the SDK calls back into
             // it once for each stored bar code.
             Scanner.BarCodeCallback barCodeCallback = new Scanner.BarCodeCallback(MyBarCodeCallback);
@@ -580,11 +580,11 @@ namespace RalreVio
                 {
                     // The only difference between the two branches is that auto mode deletes the
                     // bar codes as they are read.
-                    m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, barCodeCallback, out downloaded, 0);
+                    m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, barCodeCallback, out remainingBarCodes, 0);
                 }
                 else if (radAuto.Checked)
                 {
-                    m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, barCodeCallback, out downloaded, Scanner.BC_AUTO_DELETE);
+                    m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, barCodeCallback, out remainingBarCodes, Scanner.BC_AUTO_DELETE);
                 }
                 lblMessage.Text = "GetBarCodes succeeded";
             }
@@ -869,7 +869,7 @@ namespace RalreVio
         /// are ignored.
         /// </summary>
         private uint MyBarCodeCallback(
-            IntPtr hwnd,
+            IntPtr pvParam,
             String symbology,
             String timeStamp,
             String timeType,
@@ -884,17 +884,17 @@ namespace RalreVio
 
         private void btnDownload_Click(object sender, System.EventArgs e)
         {
-            int read;
+            int remainingBarCodes;
             Scanner.BarCodeCallback callback = new Scanner.BarCodeCallback(MyBarCodeCallback);
             try
             {
                 if (radManual.Checked) 
 				{
-                    m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, callback, out read, 0);
+                    m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, callback, out remainingBarCodes, 0);
                 }
                 else if (radAuto.Checked)
                 {
-					m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, callback, out read, Scanner.BC_AUTO_DELETE);
+					m_bcsApi.GetBarCodes(Scanner.BC_NO_PACKET_ID, Scanner.BC_GET_ALL, callback, out remainingBarCodes, Scanner.BC_AUTO_DELETE);
                 }
                 lblMessage.Text = "GetBarCodes succeeded";
             }
@@ -956,11 +956,9 @@ namespace RalreVio
 
         private void btnGetCount_Click(object sender, System.EventArgs e)
         {
-            int barCodeCount = 0;
             try
             {
-                barCodeCount = m_bcsApi.GetBarCodeCount();
-                lblMessage.Text = barCodeCount + " Barcodes in the scanner";
+                lblMessage.Text = m_bcsApi.GetBarCodeCount() + " Barcodes in the scanner";
             }
             catch (Exception ex)
             {
