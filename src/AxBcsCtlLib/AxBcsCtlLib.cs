@@ -315,8 +315,7 @@ namespace AxBcsCtlLib
 			{
 				throw new AxHost.InvalidActiveXStateException("Command", AxHost.ActiveXInvokeKind.MethodInvoke);
 			}
-			object ret = ocx.Command(name, arg);
-			return ret;
+			return ocx.Command(name, arg);
 		}
 		
 		/// <summary>
@@ -337,8 +336,7 @@ namespace AxBcsCtlLib
 			{
 				throw new AxHost.InvalidActiveXStateException("GetProp", AxHost.ActiveXInvokeKind.MethodInvoke);
 			}
-			object ret = ocx.GetProp(name);
-			return ret;
+			return ocx.GetProp(name);
 		}
 		
 		/// <summary>
@@ -351,8 +349,7 @@ namespace AxBcsCtlLib
 			{
 				throw new AxHost.InvalidActiveXStateException("get_List", AxHost.ActiveXInvokeKind.MethodInvoke);
 			}
-			string ret = ocx.get_List(index);
-			return ret;
+			return ocx.get_List(index);
 		}
 		
 		public virtual void AddBluetoothDevice()
@@ -504,8 +501,7 @@ namespace AxBcsCtlLib
 		public virtual void Click()
 		{
 			// The control's Click event has no arguments, so an empty EventArgs is raised instead.
-			EventArgs e = new EventArgs();
-			parent.RaiseOnClickEvent(parent, e);
+			parent.RaiseOnClickEvent(parent, new EventArgs());
 		}
 		
 		/// <summary>
